@@ -1193,7 +1193,7 @@ namespace LpDotNetProxy
                 {
                     try
                     {
-                        using (StreamReader sr = new StreamReader(Path.ChangeExtension(codeBase.Substring(8), ".xml")))
+                        using (StreamReader sr = new StreamReader(Path.ChangeExtension(new Uri(codeBase).LocalPath, ".xml")))
                         {
                             xmlDocument = new XmlDocument();
                             // External DTDs and entities are not resolved while the documentation
