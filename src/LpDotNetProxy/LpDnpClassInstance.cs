@@ -643,8 +643,7 @@ namespace LpDotNetProxy
 			{
 				propertyInfo = mClassType.GetProperty(name);
 			}
-			// Indexes are not passed here, so this only works for properties that take no index.
-			propertyInfo.SetValue(mClassInstance, dnpInstance.DotNetRawValue, null);
+			propertyInfo.SetValue(mClassInstance, dnpInstance.DotNetRawValue, propertyInstance.Indexes);
 		}
 
 		public void ProcessEventHook(LpDnpEventInstance _event, bool adding)

@@ -323,7 +323,7 @@ namespace LpDotNetProxy
         /// </summary>
         internal void EventDelegate0()
         {
-            return;
+            mHookToUnmanagedWorld.EventTriggered();
         }
         /// <summary>
         /// The value handed back to the code that raised the event is default(RT), such as 0 or

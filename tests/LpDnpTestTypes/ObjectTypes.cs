@@ -35,7 +35,7 @@ namespace LpDnpTestTypes
     public class Widget
     {
         private Dictionary<string, string> mNamed = new Dictionary<string, string>();
-        private Dictionary<long, Item> mSlots = new Dictionary<long, Item>();
+        private Dictionary<Level, Item> mSlots = new Dictionary<Level, Item>();
 
         public string Text = "default";
         public int Size;
@@ -69,7 +69,7 @@ namespace LpDnpTestTypes
             set { mNamed[key] = value; }
         }
 
-        public Item this[long slot]
+        public Item this[Level slot]
         {
             get { return mSlots[slot]; }
             set { mSlots[slot] = value; }
@@ -115,9 +115,14 @@ namespace LpDnpTestTypes
             return (a + b).ToString();
         }
 
-        public string Join(Level level, int b)
+        public string Rate(Level level)
         {
-            return level + ":" + b;
+            return level.ToString();
+        }
+
+        public string Rate(string text)
+        {
+            return text;
         }
 
         public void Swap(ref int a, out string b)
@@ -151,7 +156,10 @@ namespace LpDnpTestTypes
 
         public void Send(string text, string label, object tag)
         {
-            Sent(text, new Item(label), tag);
+            if (Sent != null)
+            {
+                Sent(text, new Item(label), tag);
+            }
         }
 
         public int Ask(int question)
