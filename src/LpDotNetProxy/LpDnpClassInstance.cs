@@ -898,7 +898,7 @@ namespace LpDotNetProxy
 			System.Windows.Forms.Control parent;
 			if (mControlSubType == ControlSubType.Container)
 			{
-				System.Windows.Forms.Control activeControl = ((System.Windows.Forms.UserControl)(mClassInstance)).ActiveControl;
+				System.Windows.Forms.Control activeControl = ((System.Windows.Forms.ContainerControl)(mClassInstance)).ActiveControl;
 				if (enteringDotNetControl == true)
 				{
 					// Candidates are visited in tab order from the first child, or from the one

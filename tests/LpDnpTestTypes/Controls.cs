@@ -2,29 +2,29 @@ using System.Windows.Forms;
 
 namespace LpDnpTestTypes
 {
-    /// <summary>A user control with a labelled text box, a button and a second text box, in tab order.</summary>
+    /// <summary>Fills a container with a labelled text box, a button and a second text box, in tab order.</summary>
+    public static class Entry
+    {
+        public static Button Fill(ContainerControl container)
+        {
+            Label label = new Label { Name = "NameLabel", Text = "&Name", TabIndex = 0 };
+            TextBox nameBox = new TextBox { Name = "NameBox", TabIndex = 1, Top = 30 };
+            Button button = new Button { Name = "GoButton", Text = "&Go", TabIndex = 2, Top = 60 };
+            TextBox otherBox = new TextBox { Name = "OtherBox", TabIndex = 3, Top = 90 };
+            container.Controls.AddRange(new Control[] { label, nameBox, button, otherBox });
+            container.Size = new System.Drawing.Size(200, 120);
+            return button;
+        }
+    }
+
+    /// <summary>A user control the host embeds.</summary>
     public class EntryControl : UserControl
     {
-        public Label NameLabel = new Label();
-        public TextBox NameBox = new TextBox();
-        public Button GoButton = new Button();
-        public TextBox OtherBox = new TextBox();
         public int Clicks;
 
         public EntryControl()
         {
-            NameLabel.Text = "&Name";
-            NameLabel.TabIndex = 0;
-            NameBox.TabIndex = 1;
-            NameBox.Top = 30;
-            GoButton.Text = "&Go";
-            GoButton.TabIndex = 2;
-            GoButton.Top = 60;
-            GoButton.Click += delegate { Clicks++; };
-            OtherBox.TabIndex = 3;
-            OtherBox.Top = 90;
-            Controls.AddRange(new Control[] { NameLabel, NameBox, GoButton, OtherBox });
-            Size = new System.Drawing.Size(200, 120);
+            Entry.Fill(this).Click += delegate { Clicks++; };
         }
 
         /// <summary>Has a reserved control method name.</summary>
@@ -32,7 +32,23 @@ namespace LpDnpTestTypes
         {
         }
 
-        public string FocusedName
+        public string Active
+        {
+            get { return ActiveControl == null ? "" : ActiveControl.Name; }
+        }
+    }
+
+    /// <summary>A form the host embeds.</summary>
+    public class EntryForm : Form
+    {
+        public int Clicks;
+
+        public EntryForm()
+        {
+            Entry.Fill(this).Click += delegate { Clicks++; };
+        }
+
+        public string Active
         {
             get { return ActiveControl == null ? "" : ActiveControl.Name; }
         }
