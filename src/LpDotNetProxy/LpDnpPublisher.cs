@@ -613,13 +613,14 @@ namespace LpDotNetProxy
                 }
                 else
                 {
-                    // A scalar return value is declared without an initialiser.
+                    // A scalar return value starts at its type's default value.
                     returnType = new CodeTypeReference(baseFieldType);
                     methodDeclaration.ReturnType = returnType;
                     methodDeclaration.Statements.Add(
                         new CodeVariableDeclarationStatement(
                             returnType,
-                            "returnValue"
+                            "returnValue",
+                            new CodeDefaultValueExpression(returnType)
                         )
                     );
                 }
@@ -811,6 +812,7 @@ namespace LpDotNetProxy
 	        mNamespace.Imports.Add(new CodeNamespaceImport("System"));
 	        mNamespace.Imports.Add(new CodeNamespaceImport("System.Collections.Generic"));
 	        mNamespace.Imports.Add(new CodeNamespaceImport("System.Text"));
+	        mNamespace.Imports.Add(new CodeNamespaceImport("System.ComponentModel"));
 
             mCompilationUnit.Namespaces.Add(mNamespace);
             

@@ -5,7 +5,7 @@ using System.Security.Principal;
 namespace VisualDaltavo
 {
     /// <summary>
-    /// The encoding is never set in this class; derived sessions must supply it.
+    /// Derived sessions supply the encoding through the protected constructor.
     /// </summary>
     public class Session
     {
@@ -13,6 +13,11 @@ namespace VisualDaltavo
 
         protected Session()
         {
+        }
+
+        protected Session(Encoding encoding)
+        {
+            mEncoding = encoding;
         }
 
         public Encoding Encoding
