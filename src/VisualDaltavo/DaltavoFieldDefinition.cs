@@ -219,14 +219,8 @@ namespace VisualDaltavo
                     break;
                 case DaltavoFieldType.FtPacked:
                 case DaltavoFieldType.FtSigned:
-                    // Decimal rules run only when a '.' is present, so "12345" skips the
-                    // whole-digit and decimal limits. A null value throws here.
-                    bool hasDecimalPt = false;
-                    if (valueAsString.IndexOf('.') != -1)
-                    {
-                        hasDecimalPt = true;
-                    }
-                    ValidatePackedSignedField(valueAsString, hasDecimalPt);
+                    // Digit limits apply with or without a '.'. A null value throws here.
+                    ValidatePackedSignedField(valueAsString, true);
                     break;
                 case DaltavoFieldType.FtDate:
                 case DaltavoFieldType.FtTime:
@@ -258,6 +252,16 @@ namespace VisualDaltavo
         /// <param name="encoding"></param>
         public void ValidateStringField(string value,System.Text.Encoding encoding )
         {
+            // A null value is checked against AllowNull alone.
+            if (value == null)
+            {
+                if (mAllowNull == false)
+                {
+                    throw new FieldValueValidationException(FieldFormatStatus.ContainsNull);
+                }
+                return;
+            }
+
             // Length is counted in characters, not bytes, before any encoding check.
             if (value.Length > mLength)
             {
@@ -308,8 +312,7 @@ namespace VisualDaltavo
                 value = value.ToUpper();
             }
 
-            // Length is used above, so a null value throws before this check; it catches only the
-            // empty string.
+            // Null is handled above, so this catches the empty string.
             if ((mAllowNull == false) && (value == null || value.Length == 0))
             {
                 throw new FieldValueValidationException(FieldFormatStatus.ContainsNull);
@@ -324,13 +327,15 @@ namespace VisualDaltavo
             }
 
             // Name checks accept uppercase letters and $ # @ first, then also digits and
-            // underscore after. A blank is rejected here even when AllowBlanks is set.
+            // underscore after. With AllowBlanks set, blanks pass the name check.
             if (mValidateName == true)
             {
                 if ((value.Contains(" ")) && (!mAllowBlanks))
                 {
                     throw new FieldValueValidationException(FieldFormatStatus.InvalidIBMiName);
                 }
+
+                value = value.Replace(" ", "");
 
                 if (value.Length > 0 && ("$#@ABCDEFGHIJKLMNOPQRSTUVWXYZ".IndexOf(value[0]) == -1))
                 {
@@ -360,8 +365,7 @@ namespace VisualDaltavo
 
             if (hasDecimal)
             {
-                // Every character before the '.' counts as a whole digit, so a minus sign uses one
-                // place.
+                // Only digits before the '.' count as whole digits, so a minus sign uses no place.
                 wholePart = (Int16)valueAsString.Length;
                 decimalPtPosition = (Int16)valueAsString.IndexOf('.');
 
@@ -375,8 +379,17 @@ namespace VisualDaltavo
                     decimalPart = (Int16)(wholePart - decimalPtPosition - 1);
                 }
 
+                Int16 wholeDigits = 0;
+                for (Int16 i = 0; i < decimalPtPosition; i++)
+                {
+                    if (Char.IsDigit(valueAsString[i]))
+                    {
+                        wholeDigits++;
+                    }
+                }
+
                 // Comparison is done in signed arithmetic after the unsigned length is widened.
-                if (decimalPtPosition > mLength - mDecimals)
+                if (wholeDigits > mLength - mDecimals)
                 {
                     throw new FieldValueValidationException(FieldFormatStatus.ValueTooLarge);
                 }
@@ -406,7 +419,7 @@ namespace VisualDaltavo
         {
             if (mDaltavoType == DaltavoFieldType.FtPacked || mDaltavoType == DaltavoFieldType.FtSigned)
             {
-                ValidatePackedSignedField(valueAsString, false);
+                ValidatePackedSignedField(valueAsString, true);
                 return;
             }
 

@@ -26,7 +26,7 @@ namespace VisualDaltavo
 
         public void ValidateAndSet(decimal value)
         {
-            // Decimal rules apply only if the string holds a '.', so a whole decimal skips them.
+            // Whole and decimal digit limits apply whether or not the string holds a '.'.
             mDefinition.ValidatePackedSignedField(value.ToString(), true);
             mValue = value;
         }

@@ -228,8 +228,8 @@ namespace VisualDaltavo
         }
 
         /// <summary>
-        /// Return values are reversed from the other add methods: false means added, true means the
-        /// list is full.
+        /// Validates the text of the value against the string rules under the encoding and adds it;
+        /// false means the list is full.
         /// </summary>
         public virtual bool ValidateAndAdd(T value, System.Text.Encoding encoding)
         {
@@ -238,11 +238,11 @@ namespace VisualDaltavo
                 mFieldDefinition.ValidateStringField(value.ToString(), encoding);
 
                 mList.Add(value);
-                return false;
+                return true;
             }
             else
             {
-                return true;
+                return false;
             }
         }
 

@@ -44,7 +44,7 @@ namespace LpDotNetProxy.Tests
             Assert.Equal(FieldFormatStatus.ValueTooLarge, Status(() => Definition(FT.FtNVarChar, 3, 0).ValidateField("ABCD")));
             Assert.Equal(FieldFormatStatus.ContainsNull, Status(() => Definition(FT.FtInteger, 4, 0, allowNull: false).ValidateField("")));
             Assert.Equal(FieldFormatStatus.TooManyDecimals, Status(() => Definition(FT.FtSigned, 7, 2).ValidateField("1.234")));
-            Assert.Equal(FieldFormatStatus.Ok, Status(() => Definition(FT.FtPacked, 7, 2).ValidateField("123456789")));
+            Assert.Equal(FieldFormatStatus.ValueTooLarge, Status(() => Definition(FT.FtPacked, 7, 2).ValidateField("123456789")));
             Assert.Equal(FieldFormatStatus.ContainsNull, Status(() => Definition(FT.FtDateTime, 26, 0, allowNull: false).ValidateField("")));
             Assert.Equal(FieldFormatStatus.ContainsNull, Status(() => Definition(FT.FtVarBinary, 8, 0, allowNull: false).ValidateField("")));
             Assert.Equal(FieldFormatStatus.ContainsNull, Status(() => Definition(FT.FtFloat, 8, 0, allowNull: false).ValidateField("")));
@@ -57,12 +57,16 @@ namespace LpDotNetProxy.Tests
             Assert.Equal(FieldFormatStatus.ContainsNull, Status(() => Definition(FT.FtChar, 5, 0, allowNull: false).ValidateStringField("", null)));
             Assert.Equal(FieldFormatStatus.FieldNotFullLength, Status(() => Definition(FT.FtChar, 5, 0, fullLength: true).ValidateStringField("ABCD", null)));
             Assert.Equal(FieldFormatStatus.Ok, Status(() => Definition(FT.FtChar, 5, 0, fullLength: true).ValidateStringField("ABCDE", null)));
+            Assert.Equal(FieldFormatStatus.ContainsNull, Status(() => Definition(FT.FtChar, 5, 0, allowNull: false).ValidateStringField(null, null)));
+            Assert.Equal(FieldFormatStatus.Ok, Status(() => Definition(FT.FtChar, 5, 0).ValidateStringField(null, null)));
 
             DaltavoFieldDefinition name = Definition(FT.FtChar, 10, 0, allowLowercase: false, validateName: true);
             Assert.Equal(FieldFormatStatus.Ok, Status(() => name.ValidateStringField("$lib_1", null)));
             Assert.Equal(FieldFormatStatus.InvalidIBMiName, Status(() => name.ValidateStringField("1LIB", null)));
             Assert.Equal(FieldFormatStatus.InvalidIBMiName, Status(() => name.ValidateStringField("LI-B", null)));
             Assert.Equal(FieldFormatStatus.InvalidIBMiName, Status(() => name.ValidateStringField("LI B", null)));
+            DaltavoFieldDefinition blanks = Definition(FT.FtChar, 10, 0, allowLowercase: false, validateName: true, allowBlanks: true);
+            Assert.Equal(FieldFormatStatus.Ok, Status(() => blanks.ValidateStringField("QGPL      ", null)));
             DaltavoFieldDefinition lowercase = Definition(FT.FtChar, 10, 0, allowLowercase: true, validateName: true);
             Assert.Equal(FieldFormatStatus.InvalidIBMiName, Status(() => lowercase.ValidateStringField("lib", null)));
         }
@@ -86,6 +90,7 @@ namespace LpDotNetProxy.Tests
         {
             DaltavoFieldDefinition packed = Definition(FT.FtPacked, 7, 2);
             Assert.Equal(FieldFormatStatus.Ok, Status(() => packed.ValidatePackedSignedField("12345.67", true)));
+            Assert.Equal(FieldFormatStatus.Ok, Status(() => packed.ValidatePackedSignedField("-12345.67", true)));
             Assert.Equal(FieldFormatStatus.ValueTooLarge, Status(() => packed.ValidatePackedSignedField("123456.7", true)));
             Assert.Equal(FieldFormatStatus.TooManyDecimals, Status(() => packed.ValidatePackedSignedField("1.234", true)));
             Assert.Equal(FieldFormatStatus.FieldNotFullLength, Status(() => Definition(FT.FtPacked, 7, 2, fullLength: true).ValidatePackedSignedField("1.5", true)));
@@ -106,6 +111,7 @@ namespace LpDotNetProxy.Tests
             DecimalField amount = new DecimalField(Definition(FT.FtPacked, 5, 2));
             Assert.Equal(FieldFormatStatus.ValueTooLarge, Status(() => amount.ValidateAndSet(1234.5m)));
             Assert.Equal(0m, amount.Value);
+            Assert.Equal(FieldFormatStatus.ValueTooLarge, Status(() => new ShortField(Definition(FT.FtPacked, 4, 0)).ValidateAndSet(32000)));
 
             ByteField small = new ByteField(Definition(FT.FtPacked, 3, 0, fullLength: true));
             Assert.Equal(FieldFormatStatus.FieldNotFullLength, Status(() => small.ValidateAndSet(12)));
@@ -141,7 +147,7 @@ namespace LpDotNetProxy.Tests
             Assert.False(list.Add("D"));
             Assert.False(list.Insert(0, "D"));
             Assert.False(list.ValidateAndAdd("D"));
-            Assert.True(list.ValidateAndAdd("D", Encoding.UTF8));
+            Assert.False(list.ValidateAndAdd("D", Encoding.UTF8));
             list[2] = "Z";
             Assert.Equal(new[] { "A", "B", "Z" }, list.ToArray());
             Assert.Equal(new List<string> { "A", "B", "Z" }, new List<string>(list));
@@ -158,7 +164,7 @@ namespace LpDotNetProxy.Tests
 
             list.Clear();
             Assert.Equal(0, list.Count);
-            Assert.False(list.ValidateAndAdd("AB", Encoding.UTF8));
+            Assert.True(list.ValidateAndAdd("AB", Encoding.UTF8));
             Assert.Equal(FieldFormatStatus.DBCSCharactersNotAllowed, Status(() => list.ValidateAndAdd("\u00e9", Encoding.UTF8)));
             Assert.Equal(1, list.Count);
         }
