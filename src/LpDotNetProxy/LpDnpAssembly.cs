@@ -347,8 +347,8 @@ namespace LpDotNetProxy
                         assemblyClass.DontListMethods, assemblyClass.IsUiControl);
 
                     // Arrays and all IEnumerable types get an extra CreateIterator method. A type
-                    // that already declares a public CreateIterator makes the Add in
-                    // AddArrayHandler throw, because that name is already in MethodCounter.
+                    // that already declares a public CreateIterator keeps its own, and no second
+                    // one is added.
                     if (type.IsArray || typeof(System.Collections.IEnumerable).IsAssignableFrom(type))
                     {
                         AddArrayHandler(assemblyClass.Methods, assemblyClass.MethodCounter);
@@ -430,14 +430,14 @@ namespace LpDotNetProxy
                     XmlElement xmlNode;
                     if (parameterTypeName.Length > 0)
                     {
-                        // ConstructorInfo.Name is ".ctor", so the id looks like
-                        // "M:Ns.Type..ctor(System.String)". XMLQuery adds the dot between the type
+                        // ConstructorInfo.Name is ".ctor", but documentation ids use "#ctor", as in
+                        // "M:Ns.Type.#ctor(System.String)". XMLQuery adds the dot between the type
                         // and the name.
-                        xmlNode = XMLQuery(constructorInfo.DeclaringType, 'M', constructorInfo.Name + '(' + parameterTypeName + ')');
+                        xmlNode = XMLQuery(constructorInfo.DeclaringType, 'M', constructorInfo.Name.Replace('.', '#') + '(' + parameterTypeName + ')');
                     }
                     else
                     {
-                        xmlNode = XMLQuery(constructorInfo.DeclaringType, 'M', constructorInfo.Name);
+                        xmlNode = XMLQuery(constructorInfo.DeclaringType, 'M', constructorInfo.Name.Replace('.', '#'));
                     }
 
                     if (xmlNode == null || xmlNode["summary"] == null)
@@ -459,12 +459,6 @@ namespace LpDotNetProxy
                             variableName = "Parameter#" + constructorParameterInfo.Position;
                         }
                         Type variableType = constructorParameterInfo.ParameterType;
-                        if (variableType.IsGenericType)
-                        {
-                            // Every constructor parameter of generic type is renamed "Generic", so
-                            // two such parameters share one name.
-                            variableName = "Generic";
-                        }
                         assemblyVariable.Variable = CreateVariable(variableName, variableType, enumerations);
                         assemblyVariable.ReturnValue = false;
                         // Only a by-ref out parameter becomes not-In. In and Out are both true for
@@ -985,16 +979,16 @@ namespace LpDotNetProxy
                 variableElementType = variableType;
             }
 
-            // Checks variableType, not the stripped element type, so a by-ref array parameter
-            // (int[]&) has no dimensions recorded.
-            if (variableType.IsArray)
+            // Checks the stripped element type, so a by-ref array parameter (int[]&) has its
+            // dimensions recorded too.
+            if (variableElementType.IsArray)
             {
                 assemblyVariable.DimensionCounts = new List<short>();
                 // DimensionCounts has the outer rank first, then one rank per nested jagged level.
                 // Example: int[,][] gives [2, 1] with SubArrayCount 1.
-                assemblyVariable.DimensionCounts.Add((short)variableType.GetArrayRank());
+                assemblyVariable.DimensionCounts.Add((short)variableElementType.GetArrayRank());
                 short subArrayCount = 0;
-                Type elementType = variableType.GetElementType();
+                Type elementType = variableElementType.GetElementType();
                 while (elementType != null && elementType.IsArray)
                 {
                     assemblyVariable.DimensionCounts.Add((short)elementType.GetArrayRank());
@@ -1022,7 +1016,7 @@ namespace LpDotNetProxy
             }
             else if (typeExchange == LpDnpMap.ExchangeType.EtGenericType)
             {
-                assemblyVariable.TypeName = variableType.Name;
+                assemblyVariable.TypeName = variableElementType.Name;
             }
             else
             {
@@ -1066,13 +1060,16 @@ namespace LpDotNetProxy
 
         /// <summary>
         /// Adds the synthetic CreateIterator method, which returns an LpArrayHandler.
-        /// methodCounter.Add throws if the type already has a method of that name.
+        /// Nothing is added if the type already has a method of that name.
         /// </summary>
         private void AddArrayHandler(List<LpDnpAssemblyMethod> list, Dictionary<string, short> methodCounter)
         {
             LpDnpAssemblyMethod assemblyMethod = default(LpDnpAssemblyMethod);
             assemblyMethod.Name = "CreateIterator";
-            methodCounter.ContainsKey(assemblyMethod.Name);
+            if (methodCounter.ContainsKey(assemblyMethod.Name))
+            {
+                return;
+            }
             assemblyMethod.DisplayName = assemblyMethod.Name;
             assemblyMethod.UniqueName = assemblyMethod.Name;
             assemblyMethod.HelpText = assemblyMethod.Name;
@@ -1149,14 +1146,12 @@ namespace LpDotNetProxy
             string xmlAddress;
             if (string.IsNullOrEmpty(name))
             {
-                // A type-level lookup turns nested '+' into '.', as documentation ids require.
-                // Member lookups keep '+', so members of nested types are not found and fall back
-                // to their names.
+                // Type and member lookups turn nested '+' into '.', as documentation ids require.
                 xmlAddress = prefix + ":" + fullName.Replace('+', '.');
             }
             else
             {
-                xmlAddress = prefix + ":" + fullName + '.' + name;
+                xmlAddress = prefix + ":" + fullName.Replace('+', '.') + '.' + name;
             }
 
             XmlElement xmlElement = null;

@@ -123,3 +123,66 @@ namespace LpDnpTestTypes.Other
     {
     }
 }
+
+namespace LpDnpTestTypes
+{
+    /// <summary>Documented constructors, by-ref arrays and a CreateIterator of its own.</summary>
+    public class Documented : IEnumerable
+    {
+        /// <summary>Makes an empty one.</summary>
+        public Documented()
+        {
+        }
+
+        /// <summary>Makes one of a size.</summary>
+        /// <param name="size">The size to start with.</param>
+        public Documented(int size)
+        {
+        }
+
+        public Documented(List<int> items, Dictionary<string, int> map)
+        {
+        }
+
+        public void Fill(out int[] v)
+        {
+            v = new int[0];
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return new List<int>().GetEnumerator();
+        }
+
+        /// <summary>Its own iterator.</summary>
+        public IEnumerator CreateIterator()
+        {
+            return GetEnumerator();
+        }
+    }
+
+    /// <summary>Holds a nested type.</summary>
+    public class Outer
+    {
+        public Inner Child;
+
+        /// <summary>A nested type.</summary>
+        public class Inner
+        {
+            /// <summary>The inner field.</summary>
+            public int Field;
+
+            /// <summary>Does the work.</summary>
+            public void Work()
+            {
+            }
+        }
+    }
+
+    public class Holder<T>
+    {
+        public void Swap(ref T a)
+        {
+        }
+    }
+}

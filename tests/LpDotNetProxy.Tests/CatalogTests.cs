@@ -93,6 +93,26 @@ namespace LpDotNetProxy.Tests
         }
 
         [Fact]
+        public void ConstructorsNestedTypesByRefArraysAndGenericParametersAreCatalogued()
+        {
+            LpDnpAssemblyClass documented = Class("LpDnpTestTypes.Documented");
+            Assert.Equal("Makes an empty one.", documented.Constructors.Single(c => c.Parameters.Count == 0).HelpText);
+            LpDnpAssemblyMethod sized = documented.Constructors.Single(c => c.Parameters.Count == 1);
+            Assert.Equal("Makes one of a size.", sized.HelpText);
+            Assert.Equal("The size to start with.", sized.Parameters[0].HelpText);
+            Assert.Equal(new[] { "items", "map" }, documented.Constructors.Single(c => c.Parameters.Count == 2).Parameters.Select(p => p.Variable.Name));
+            Assert.Equal(new short[] { 1 }, documented.Methods.Single(m => m.Name == "Fill").Parameters[0].Variable.DimensionCounts);
+            Assert.Equal("Its own iterator.", documented.Methods.Single(m => m.Name == "CreateIterator").HelpText);
+
+            LpDnpAssemblyClass inner = mClasses.Values.Single(c => c.Methods != null && c.Methods.Any(m => m.Name == "Work"));
+            Assert.Equal("Does the work.", inner.Methods.Single(m => m.Name == "Work").HelpText);
+            Assert.Equal("The inner field.", inner.Variables.Single().HelpText);
+
+            LpDnpAssemblyClass holder = Class("LpDnpTestTypes.Holder^T^");
+            Assert.Equal(holder.GenericTypes, new[] { holder.Methods.Single(m => m.Name == "Swap").Parameters[0].Variable.TypeName });
+        }
+
+        [Fact]
         public void EnumerationsListTheirValues()
         {
             LpDnpAssemblyClass palette = Class("LpDnpTestTypes.Palette");
