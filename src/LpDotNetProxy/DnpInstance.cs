@@ -211,18 +211,10 @@ public class LpDnpMethodInstance : MarshalByRefObject
       }
 
       mOverloaded = overloaded;
-      // Only overloaded methods keep dotNetName and uniqueName. Non-overloaded ones store empty
-      // strings, so the method is identified by Name alone.
-      if ( overloaded )
-      {
-         mDotNetName   = dotNetName;
-         mUniqueName = uniqueName;
-      }
-      else
-      {
-         mDotNetName = "";
-         mUniqueName = "";
-      }
+      // dotNetName and uniqueName are kept whatever overloaded says, so a constructor can be
+      // found by uniqueName; InvokeMethod looks a non-overloaded method up by Name alone.
+      mDotNetName   = dotNetName;
+      mUniqueName = uniqueName;
    } // LpDnpMethodInstance
 
    public String Name

@@ -22,11 +22,12 @@ namespace LpDotNetProxy
             mEnumerator = enumerator;
             // Found by name through reflection, so any enumerator object with a public Current
             // property and MoveNext method works, including generic struct enumerators that do not
-            // share one interface.
-            mPropertyCurrent = mEnumerator.GetType().GetProperty("Current");
+            // share one interface. Where they are only explicit interface members, as in a yield
+            // iterator, IEnumerator's own are used.
+            mPropertyCurrent = mEnumerator.GetType().GetProperty("Current") ?? typeof(IEnumerator).GetProperty("Current");
             // GetMethod by name alone throws AmbiguousMatchException if the enumerator has more
             // than one public MoveNext overload.
-            mMethodMoveNext  = mEnumerator.GetType().GetMethod("MoveNext");
+            mMethodMoveNext  = mEnumerator.GetType().GetMethod("MoveNext") ?? typeof(IEnumerator).GetMethod("MoveNext");
         }
 
         /// <summary>

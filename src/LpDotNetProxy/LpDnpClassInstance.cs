@@ -165,11 +165,11 @@ namespace LpDotNetProxy
 		public LpDnpClassInstance(string assemblyFile, string className, Type[] genericTypes, Usage usage)
 		{
 			Assembly assembly = Assembly.LoadFrom(assemblyFile);
+			// The type lookup throws if not found and ignores case; with Usage.Static no object
+			// is created and only the constructed type is kept, for static member calls.
+			Type classType = assembly.GetType(className, true, true).MakeGenericType(genericTypes);
 			if (usage == Usage.Instance)
 			{
-				// The type lookup throws if not found and ignores case; with Usage.Static both the
-				// instance and the type stay null.
-				Type classType = assembly.GetType(className, true, true).MakeGenericType(genericTypes);
 				mClassInstance = Activator.CreateInstance(classType);
 				mClassType = mClassInstance.GetType();
 				SetControlType(mClassType);
@@ -177,7 +177,7 @@ namespace LpDotNetProxy
 			else
 			{
 				mClassInstance = null;
-				mClassType = null;
+				mClassType = classType;
 			}
             mCurrentSize = new System.Drawing.Size(0, 0);
 			mDesignPanel = null;
@@ -382,10 +382,11 @@ namespace LpDotNetProxy
 				methodInfo = mClassType.GetMethod(methodInstance.Name);
 			}
 			// CreateIterator on an enumerable type is answered with GetEnumerator wrapped in a
-			// collection handler rather than with a method of that name.
+			// collection handler rather than with a method of that name. Where GetEnumerator is
+			// only an explicit interface member, IEnumerable's own is called.
 			if (methodInstance.Name == "CreateIterator" && typeof(System.Collections.IEnumerable).IsAssignableFrom(mClassType))
 			{
-				methodInfo = mClassType.GetMethod("GetEnumerator");
+				methodInfo = mClassType.GetMethod("GetEnumerator") ?? typeof(System.Collections.IEnumerable).GetMethod("GetEnumerator");
 				methodInstance.ReturnValue = new LpCollectionHandler(methodInfo.Invoke(mClassInstance, methodInstance.Parameters));
 			}
 			else
@@ -859,9 +860,10 @@ namespace LpDotNetProxy
 					}
 				}
 			}
-			else
+			else if (enteringDotNetControl == true)
 			{
-				// A non-container control takes the focus itself as its one tab stop.
+				// A non-container control takes the focus itself as its one tab stop; inside it
+				// there is no further stop, so tabbing leaves the control.
 				found = ((System.Windows.Forms.Control)(mClassInstance)).Focus();
 			}
 			return found;

@@ -833,6 +833,14 @@ namespace LpDotNetProxy
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
         }
+        internal void EventDelegate4_1011<PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
+        {
+            mParameterValues[0] = parameter1;
+            mParameterValues[1] = parameter2;
+            mParameterValues[2] = parameter3;
+            mParameterValues[3] = parameter4;
+            mHookToUnmanagedWorld.EventTriggered();
+        }
         internal void EventDelegate4_1001<PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, PT3 parameter3, ref PT4 parameter4)
         {
             mParameterValues[0] = parameter1;
@@ -941,6 +949,15 @@ namespace LpDotNetProxy
             return (default(RT));
         }
         internal RT EventDelegate4R_1010<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, ref PT3 parameter3, PT4 parameter4)
+        {
+            mParameterValues[0] = parameter1;
+            mParameterValues[1] = parameter2;
+            mParameterValues[2] = parameter3;
+            mParameterValues[3] = parameter4;
+            mHookToUnmanagedWorld.EventTriggered();
+            return (default(RT));
+        }
+        internal RT EventDelegate4R_1011<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
         {
             mParameterValues[0] = parameter1;
             mParameterValues[1] = parameter2;

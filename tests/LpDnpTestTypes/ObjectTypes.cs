@@ -31,6 +31,7 @@ namespace LpDnpTestTypes
     public delegate void SentHandler(string text, Item item, object tag);
     public delegate int AskedHandler(int question);
     public delegate void CountedHandler(ref int count);
+    public delegate void TalliedHandler(ref int a, int b, ref int c, ref int d);
 
     public class Widget
     {
@@ -100,6 +101,12 @@ namespace LpDnpTestTypes
             return new int[] { 1, 2, 3 };
         }
 
+        public IEnumerable<int> Sequence()
+        {
+            yield return 1;
+            yield return 2;
+        }
+
         public List<Level> Levels()
         {
             return new List<Level> { Level.Low, Level.High };
@@ -145,6 +152,7 @@ namespace LpDnpTestTypes
         public event SentHandler Sent;
         public event AskedHandler Asked;
         public event CountedHandler Counted;
+        public event TalliedHandler Tallied;
 
         public void Ping()
         {
@@ -172,11 +180,31 @@ namespace LpDnpTestTypes
             Counted(ref count);
             return count;
         }
+
+        public void Tally(int a, int b, int c, int d)
+        {
+            Tallied(ref a, b, ref c, ref d);
+        }
     }
 
     public class Box<T>
     {
         public T Value;
+
+        public static string Describe()
+        {
+            return typeof(T).Name;
+        }
+    }
+
+    public class Tinted
+    {
+        public Level Level;
+
+        public Tinted(Level level)
+        {
+            Level = level;
+        }
     }
 
     /// <summary>A component the tests create from a registered folder.</summary>

@@ -78,6 +78,8 @@ namespace LpDotNetProxy.Tests
             LpDnpClassInstance textBox = Realize(typeof(TextBox).Assembly.Location, "System.Windows.Forms.TextBox", false);
             Assert.True(textBox.GiveFocus());
             Assert.True(textBox.FindNextControlByTabStop(true, true));
+            Assert.False(textBox.FindNextControlByTabStop(true, false));
+            Assert.False(textBox.FindNextControlByTabStop(false, false));
             Assert.False(LpDnpClassInstance.Create(mDomain, Host.TypesFile, "LpDnpTestTypes.Widget", Usage.Instance).GiveFocus());
         }
 

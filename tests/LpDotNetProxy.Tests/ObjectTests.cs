@@ -137,6 +137,21 @@ namespace LpDotNetProxy.Tests
         }
 
         [Fact]
+        public void StaticGenericsNonOverloadedConstructorsAndYieldIteratorsAreReached()
+        {
+            LpDnpClassInstance statics = LpDnpClassInstance.Create(mDomain, Host.TypesFile, "LpDnpTestTypes.Box`1", new[] { typeof(string) }, Usage.Static);
+            Assert.Equal(new List<ET> { ET.EtUtf16String }, statics.GetGenericTypes());
+            Assert.Equal("String", Call(statics, "Describe").ReturnValue);
+
+            string uniqueName = typeof(Tinted).GetConstructors()[0].ToString();
+            LpDnpClassInstance tinted = LpDnpClassInstance.Create(mDomain, Host.TypesFile, "LpDnpTestTypes.Tinted", Overloaded(false, "Tinted", uniqueName, 4));
+            Assert.Equal(Level.High, tinted.InvokeGetVariable("Level"));
+
+            LpDnpClassInstance sequence = (LpDnpClassInstance)Call(Create("LpDnpTestTypes.Widget"), "Sequence").GetReferenceReturnValue();
+            Assert.Equal(new List<object> { 1, 2 }, ReadAll(sequence));
+        }
+
+        [Fact]
         public void InvokeMethodReturnsPlainReferenceAndVariantValues()
         {
             LpDnpClassInstance widget = Create("LpDnpTestTypes.Widget");
@@ -369,6 +384,24 @@ namespace LpDotNetProxy.Tests
 
             Assert.Equal(new List<object> { 9, 5 }, seen);
             Assert.Equal(3, host.Calls);
+        }
+
+        [Fact]
+        public void EventsWithFourParametersReachTheHostWhateverTheirRefPattern()
+        {
+            LpDnpClassInstance widget = Create("LpDnpTestTypes.Widget");
+            HostCallBack host = new HostCallBack();
+            LpDnpEventInstance tallied = Hook(widget, "Tallied", 4, false, host);
+            List<object> seen = new List<object>();
+            host.Read = delegate
+            {
+                for (short index = 0; index < 4; index++)
+                {
+                    seen.Add(tallied.GetParameterValue(index));
+                }
+            };
+            Call(widget, "Tally", 1, 2, 3, 4);
+            Assert.Equal(new List<object> { 1, 2, 3, 4 }, seen);
         }
 
         [Fact]
