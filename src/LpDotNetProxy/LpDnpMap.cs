@@ -410,12 +410,12 @@ namespace LpDotNetProxy
                     return typeof(string);
 
                 case FieldType.FtInteger:
-                    // For integers the length is a byte count: 1, 2 and 4 pick byte, short and
+                    // For integers the length is a byte count: 1, 2 and 4 pick sbyte, short and
                     // int; any other length, such as 8 or 3, falls through to long.
                     if (length == 1)
                     {
                         fieldValueClassName = "ByteField";
-                        return typeof(byte);
+                        return typeof(sbyte);
                     }
                     else if (length == 2)
                     {
@@ -434,7 +434,7 @@ namespace LpDotNetProxy
                 case FieldType.FtSigned:
                     // For packed and signed fields the length is a digit count, compared with the
                     // digit count of each type's maximum: byte 3, short 5, int 10, long 19.
-                    // Because the comparison is strict, 2 digits give byte, 4 give short, 9 give
+                    // Because the comparison is strict, 2 digits give sbyte, 4 give short, 9 give
                     // int and 18 give long; 19 digits or more, or any decimal places, give
                     // decimal.
                     if (decimals == 0)
@@ -442,7 +442,7 @@ namespace LpDotNetProxy
                         if (length < Byte.MaxValue.ToString().Length)
                         {
                             fieldValueClassName = "ByteField";
-                            return typeof(byte);
+                            return typeof(sbyte);
                         }
                         else if (length < Int16.MaxValue.ToString().Length)
                         {
@@ -463,15 +463,15 @@ namespace LpDotNetProxy
                     fieldValueClassName = "DecimalField";
                     return typeof(decimal);
 
-                // A Boolean travels in a ByteField but is presented as bool.
+                // A Boolean travels in a ByteField and is presented as its sbyte Value.
                 case FieldType.FtBoolean:
                     fieldValueClassName = "ByteField";
-                    return typeof(bool);
+                    return typeof(sbyte);
 
-                // A date time travels in a StringField but is presented as DateTime.
+                // A date time travels in a StringField and is presented as its string Value.
                 case FieldType.FtDateTime:
                     fieldValueClassName = "StringField";
-                    return typeof(DateTime);
+                    return typeof(string);
 
                 case FieldType.FtFloat:
                     // A length of 4 bytes or less gives float; anything longer gives double.
@@ -486,14 +486,13 @@ namespace LpDotNetProxy
                 case FieldType.FtBinary:
                 case FieldType.FtVarBinary:
                     fieldValueClassName = "BinaryField";
-                    // Binary fields map to a single byte type; the BinaryField class carries the
-                    // data.
-                    return typeof(byte);
+                    // Binary fields are presented as the byte array the BinaryField carries.
+                    return typeof(byte[]);
             }
             // Types without a case here, such as FtDate, FtTime, FtVarChar, CLOB, BLOB and
-            // Variant, travel as a StringField and are presented as object.
+            // Variant, travel as a StringField and are presented as its string Value.
             fieldValueClassName = "StringField";
-            return typeof(object);
+            return typeof(string);
         }
 
         /// <summary>

@@ -101,8 +101,8 @@ namespace LpDotNetProxy
             typeDeclaration.Members.Add(codeCtor);
 
             // Only types with bomType 'T' get the PropertyChanged event and the
-            // NotifyPropertyChanged method. Property setters call that method whatever the
-            // bomType, so properties on other types reference a method that is never declared.
+            // NotifyPropertyChanged method, and only their property setters call it. An interface
+            // has the event from INotifyPropertyChanged, so it does not declare it again.
             if (bomType == 'T')
             {
                 typeDeclaration.BaseTypes.Add("INotifyPropertyChanged");
@@ -111,7 +111,10 @@ namespace LpDotNetProxy
                 propertyChangedEvent.Name = mcPropertyChangedEventName;
                 propertyChangedEvent.Type = new CodeTypeReference("PropertyChangedEventHandler");
                 propertyChangedEvent.Attributes = MemberAttributes.Public;
-                typeDeclaration.Members.Add(propertyChangedEvent);
+                if (classType != 'I')
+                {
+                    typeDeclaration.Members.Add(propertyChangedEvent);
+                }
 
                 CodeMemberMethod propertyChangedMethod = new CodeMemberMethod();
                 propertyChangedMethod.Attributes = MemberAttributes.Private | MemberAttributes.Final;
@@ -257,11 +260,6 @@ namespace LpDotNetProxy
                 CodeMemberProperty daltavoProperty = new CodeMemberProperty();
                 daltavoProperty.Attributes = MemberAttributes.Public | MemberAttributes.Final;
                 daltavoProperty.Name = name;
-                // propertyExposure must be at least two characters long: character 0 'G' gives a
-                // getter and character 1 'S' gives a setter. A one-character string throws
-                // IndexOutOfRangeException.
-                daltavoProperty.HasGet = (propertyExposure[0] == 'G');
-                daltavoProperty.HasSet = (propertyExposure[1] == 'S');
                 daltavoProperty.Type = classReference;
 
                 if (isBom || isList)
@@ -364,6 +362,19 @@ namespace LpDotNetProxy
                     }
                 }
 
+                // Only a class that declares NotifyPropertyChanged (bomType 'T') calls it.
+                if (!mMethodList.ContainsKey(className + '+' + mcPropertyChangedNotificationMethodName))
+                {
+                    ((CodeConditionStatement)daltavoProperty.SetStatements[0]).TrueStatements.Remove(notifyPropertyChanged);
+                }
+
+                // propertyExposure must be at least two characters long: character 0 'G' gives a
+                // getter and character 1 'S' gives a setter. A one-character string throws
+                // IndexOutOfRangeException. They are set after the statements, since adding
+                // statements sets them and setting false clears them.
+                daltavoProperty.HasGet = (propertyExposure[0] == 'G');
+                daltavoProperty.HasSet = (propertyExposure[1] == 'S');
+
                 classDeclaration.Members.Add(daltavoProperty);
             }
 
@@ -392,7 +403,8 @@ namespace LpDotNetProxy
                 classDeclaration.Members.Add(setStringValue);                
             }
 
-            if (nillable)
+            // Only fields and lists have SqlNull; a class member gets no SetNillValue method.
+            if (nillable && (isList || !isBom))
             {
                 //
                 // Add a SetNillValue method to the Bom.
@@ -631,6 +643,10 @@ namespace LpDotNetProxy
                 CodeParameterDeclarationExpression parameter = new CodeParameterDeclarationExpression();
                 parameter.Name = name;
                 parameter.Type = new CodeTypeReference(baseFieldType);
+                if (isList)
+                {
+                    parameter.Type = new CodeTypeReference(mcDaltavoListName, parameter.Type);
+                }
 
                 bool InOrOutDirection = false;
 
@@ -654,8 +670,20 @@ namespace LpDotNetProxy
 
                 methodDeclaration.Parameters.Add(parameter);
 
-                // The local is built from fieldType. For a class parameter that is the class name,
-                // constructed with a new instance of itself as its argument.
+                // A class or a list is passed as it is, with no wrapper local; an out one is
+                // assigned its type's default value before the method returns.
+                if (isBom || isList)
+                {
+                    if (parameter.Direction == FieldDirection.Out)
+                    {
+                        methodDeclaration.Statements.Add(new CodeAssignStatement(
+                            new CodeVariableReferenceExpression(name), new CodeDefaultValueExpression(parameter.Type)));
+                    }
+                    return;
+                }
+
+                // The local is the field value class named by fieldType, built on a new instance
+                // of the field definition class.
                 CodeTypeReference localType = new CodeTypeReference(fieldType);
                 string localFieldName = GenerateLocalDaltavoFieldName(name);
                 CodeVariableDeclarationStatement declaration = new CodeVariableDeclarationStatement(
@@ -681,10 +709,20 @@ namespace LpDotNetProxy
 
                         if (fieldType == "StringField")
                         {
+                            // Only a class with bomType 'S' has mSession; elsewhere the encoding
+                            // is null, as in property setters.
+                            CodeExpression encoding = new CodePrimitiveExpression(null);
+                            foreach (CodeTypeMember member in mClassList[classId].Members)
+                            {
+                                if (member.Name == "mSession")
+                                {
+                                    encoding = new CodePropertyReferenceExpression(new CodeVariableReferenceExpression("mSession"), "Encoding");
+                                }
+                            }
                             validationParameters = new CodeExpression[]
                                 {
                                     valueReference,
-                                    new CodePropertyReferenceExpression(new CodeVariableReferenceExpression("mSession"), "Encoding")
+                                    encoding
                                 };
                         }
                         else

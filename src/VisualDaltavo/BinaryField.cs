@@ -24,14 +24,14 @@ namespace VisualDaltavo
             }
         }
 
-        protected void Validation(byte[] value)
+        public void ValidateAndSet(byte[] value)
         {
-            // The length compared is that of the array's type name, not the number of bytes.
-            if ((mDefinition.FullLengthFillCheck) && (value.ToString().Length < mDefinition.Length))
+            // The length compared is the number of bytes in the array.
+            if ((mDefinition.FullLengthFillCheck) && (value.Length < mDefinition.Length))
             {
                 throw new FieldValueValidationException(FieldFormatStatus.FieldNotFullLength);
             }
-            throw new FieldValueValidationException(FieldFormatStatus.Ok);
+            mValue = value;
         }
     }
 }

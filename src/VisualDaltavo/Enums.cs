@@ -49,7 +49,8 @@ namespace VisualDaltavo
         FtBoolean,
         FtVariant,
         FtNChar,
-        FtNVarChar
+        FtNVarChar,
+        FtNCLOB
     }
 
     /// <summary>

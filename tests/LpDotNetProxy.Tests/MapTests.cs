@@ -81,12 +81,12 @@ namespace LpDotNetProxy.Tests
                 Tuple.Create(LpDnpMap.FieldType.FtPacked, 18, (short)0, typeof(long), "LongField"),
                 Tuple.Create(LpDnpMap.FieldType.FtPacked, 19, (short)0, typeof(decimal), "DecimalField"),
                 Tuple.Create(LpDnpMap.FieldType.FtPacked, 7, (short)2, typeof(decimal), "DecimalField"),
-                Tuple.Create(LpDnpMap.FieldType.FtBoolean, 1, (short)0, typeof(bool), "ByteField"),
-                Tuple.Create(LpDnpMap.FieldType.FtDateTime, 26, (short)0, typeof(DateTime), "StringField"),
+                Tuple.Create(LpDnpMap.FieldType.FtBoolean, 1, (short)0, typeof(sbyte), "ByteField"),
+                Tuple.Create(LpDnpMap.FieldType.FtDateTime, 26, (short)0, typeof(string), "StringField"),
                 Tuple.Create(LpDnpMap.FieldType.FtFloat, 4, (short)0, typeof(float), "FloatField"),
                 Tuple.Create(LpDnpMap.FieldType.FtFloat, 8, (short)0, typeof(double), "DoubleField"),
-                Tuple.Create(LpDnpMap.FieldType.FtBinary, 16, (short)0, typeof(byte), "BinaryField"),
-                Tuple.Create(LpDnpMap.FieldType.FtDate, 10, (short)0, typeof(object), "StringField"),
+                Tuple.Create(LpDnpMap.FieldType.FtBinary, 16, (short)0, typeof(byte[]), "BinaryField"),
+                Tuple.Create(LpDnpMap.FieldType.FtDate, 10, (short)0, typeof(string), "StringField"),
             };
             foreach (var c in cases)
             {

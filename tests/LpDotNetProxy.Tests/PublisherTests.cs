@@ -48,6 +48,23 @@ namespace LpDotNetProxy.Tests
             publisher.AddMethodParameter("Service", "Compute", 3, "count", Mapping.InOut, 1);
             publisher.AddMethodParameter("Service", "Compute", 1, "echo", Mapping.Output, 1);
             publisher.AddMethodParameter("Service", "Compute", 2, "Result", Mapping.Result, 1);
+            publisher.CreateClassField("Service", 1, "Label", "GS", 1, false);
+
+            publisher.CreateClass("Kinds", 12, 'C', 'T');
+            foreach (LpDnpMap.FieldType type in Enum.GetValues(typeof(LpDnpMap.FieldType)))
+            {
+                publisher.SetFieldDetailsForPart(100 + (int)type, type.ToString(), type, 26, 0, ' ', "", "", "", "", "", "");
+                publisher.CreateClassField("Kinds", 100 + (int)type, "P" + type, "GS", 1, false);
+            }
+            publisher.CreateClassField("Kinds", 1, "ReadOnly", "G ", 1, false);
+            publisher.CreateClassField("Kinds", 10, "Order", "GS", 1, true);
+            publisher.CreateMethod("Kinds", "Take");
+            publisher.AddMethodParameter("Kinds", "Take", 10, "order", Mapping.Input, 1);
+            publisher.AddMethodParameter("Kinds", "Take", 1, "names", Mapping.InOut, 3);
+            publisher.AddMethodParameter("Kinds", "Take", 1, "name", Mapping.Input, 1);
+            publisher.AddMethodParameter("Kinds", "Take", 10, "made", Mapping.Output, 1);
+            publisher.CreateClass("Shape", 13, 'I', 'T');
+            publisher.CreateClassField("Shape", 1, "Label", "GS", 1, false);
             publisher.FinalizeSource();
 
             CompilerParameters parameters = new CompilerParameters(new[] { "System.dll", typeof(Session).Assembly.Location });
@@ -107,6 +124,27 @@ namespace LpDotNetProxy.Tests
             Assert.Equal(FieldFormatStatus.ValueTooLarge, Failure(() => Set(order, "Name", "TOOLONG")));
             Assert.Equal(FieldFormatStatus.ValueTooLarge, Failure(() => Set(order, "Total", 123456.7m)));
             Assert.Equal(FieldFormatStatus.DBCSCharactersNotAllowed, Failure(() => Call(order, "SetValueName", "\u00e9", new Utf8Session())));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void EveryFieldTypeAndMemberKindIsPublished(bool validateFieldValues)
+        {
+            Assembly assembly = Publish(validateFieldValues);
+            object kinds = Create(assembly, "Kinds");
+            Set(kinds, "PFtBoolean", (sbyte)1);
+            Assert.Equal((sbyte)1, Get(kinds, "PFtBoolean"));
+            Set(kinds, "PFtBinary", new byte[] { 1, 2 });
+            Assert.Equal(new byte[] { 1, 2 }, Get(kinds, "PFtBinary"));
+            Set(kinds, "PFtDateTime", "2026-12-14-09.30.00.000000");
+            Assert.Equal("2026-12-14-09.30.00.000000", Get(kinds, "PFtDateTime"));
+            Assert.False(kinds.GetType().GetProperty("ReadOnly").CanWrite);
+
+            object[] arguments = { Create(assembly, "Order"), null, "AB", null };
+            Call(kinds, "Take", arguments);
+            Assert.Null(arguments[3]);
+            Assert.True(assembly.GetType("VisualDaltavo.IShape").IsInterface);
         }
 
         [Fact]
