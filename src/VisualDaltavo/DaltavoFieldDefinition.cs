@@ -365,7 +365,6 @@ namespace VisualDaltavo
 
             if (hasDecimal)
             {
-                // Only digits before the '.' count as whole digits, so a minus sign uses no place.
                 wholePart = (Int16)valueAsString.Length;
                 decimalPtPosition = (Int16)valueAsString.IndexOf('.');
 
@@ -379,6 +378,7 @@ namespace VisualDaltavo
                     decimalPart = (Int16)(wholePart - decimalPtPosition - 1);
                 }
 
+                // Only digits before the '.' count as whole digits, so a minus sign uses no place.
                 Int16 wholeDigits = 0;
                 for (Int16 i = 0; i < decimalPtPosition; i++)
                 {
