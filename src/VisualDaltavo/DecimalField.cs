@@ -26,8 +26,9 @@ namespace VisualDaltavo
 
         public void ValidateAndSet(decimal value)
         {
-            // Whole and decimal digit limits apply whether or not the string holds a '.'.
-            mDefinition.ValidatePackedSignedField(value.ToString(), true);
+            // Whole and decimal digit limits apply whether or not the string holds a '.', which
+            // the invariant culture writes whatever the thread's culture.
+            mDefinition.ValidatePackedSignedField(value.ToString(System.Globalization.CultureInfo.InvariantCulture), true);
             mValue = value;
         }
     }

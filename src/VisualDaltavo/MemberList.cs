@@ -215,8 +215,9 @@ namespace VisualDaltavo
         {
             if (mList.Count < mMaximumEntries)
             {
-                // Validation can throw, and in that case nothing is added.
-                mFieldDefinition.ValidateField(value.ToString());
+                // Validation can throw, and in that case nothing is added. Numbers are written in
+                // the invariant culture, whose decimal point is the '.' that validation looks for.
+                mFieldDefinition.ValidateField(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
 
                 mList.Add(value);
                 return true;

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
+using System.Threading;
 using LpDotNetProxy;
 using VisualDaltavo;
 using Xunit;
@@ -117,6 +119,22 @@ namespace LpDotNetProxy.Tests
             Assert.Equal(FieldFormatStatus.FieldNotFullLength, Status(() => small.ValidateAndSet(12)));
             small.ValidateAndSet(123);
             Assert.Equal(123, small.Value);
+        }
+
+        [Fact]
+        public void DecimalsAreCountedWhateverTheThreadCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(FieldFormatStatus.TooManyDecimals, Status(() => new DecimalField(Definition(FT.FtPacked, 7, 2)).ValidateAndSet(1.234m)));
+                Assert.Equal(FieldFormatStatus.TooManyDecimals, Status(() => new MemberList<decimal>(2, Definition(FT.FtPacked, 7, 2), false).ValidateAndAdd(1.234m)));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
