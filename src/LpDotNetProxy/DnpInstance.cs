@@ -318,8 +318,8 @@ public class LpDnpMethodInstance : MarshalByRefObject
    public object GetParameterValue( short ix )
    {
       // Enumeration values are handed back as Int32, so the script side sees a plain integer. A
-      // null slot throws on GetType.
-      LpDnpMap.ExchangeType typeConvert = LpDnpMap.MapTypeToLpType( mParameterValues[ix].GetType() );
+      // null slot is handed back as null.
+      LpDnpMap.ExchangeType typeConvert = ( mParameterValues[ix] == null ) ? LpDnpMap.ExchangeType.EtNull : LpDnpMap.MapTypeToLpType( mParameterValues[ix].GetType() );
       if ( typeConvert == LpDnpMap.ExchangeType.EtEnumeration ||
          typeConvert == LpDnpMap.ExchangeType.EtEnumerationSet ||
          typeConvert == LpDnpMap.ExchangeType.EtEnumerationBoolean )
@@ -352,8 +352,8 @@ public class LpDnpMethodInstance : MarshalByRefObject
 
    public object GetParameterVariantValue( short ix, out LpDnpMap.ExchangeType exchangeType, out string qualifiedReferenceClassName )
    {
-      // A null parameter value throws here, because GetType is called before any check.
-      exchangeType = LpDnpMap.MapTypeToLpType( mParameterValues[ix].GetType() );
+      // A null parameter value comes back as null with EtNull.
+      exchangeType = ( mParameterValues[ix] == null ) ? LpDnpMap.ExchangeType.EtNull : LpDnpMap.MapTypeToLpType( mParameterValues[ix].GetType() );
       qualifiedReferenceClassName = "";
 
       if ( exchangeType == LpDnpMap.ExchangeType.EtReference )
@@ -413,7 +413,7 @@ public class LpDnpMethodInstance : MarshalByRefObject
    public object GetVariantReturnValue( out LpDnpMap.ExchangeType exchangeType, out string qualifiedReferenceClassName )
    {
       // This applies the same mapping as GetParameterVariantValue, but to the method result.
-      exchangeType = LpDnpMap.MapTypeToLpType( mReturnValue.GetType() );
+      exchangeType = ( mReturnValue == null ) ? LpDnpMap.ExchangeType.EtNull : LpDnpMap.MapTypeToLpType( mReturnValue.GetType() );
       qualifiedReferenceClassName = "";
 
       if ( exchangeType == LpDnpMap.ExchangeType.EtReference )
@@ -516,14 +516,13 @@ public class LpDnpArrayInstance : LpDnpClassInstance
 
    public LpDnpArrayInstance( string assemblyFile, string className, Usage usage )   
    {  
-      // Any failure below is caught and dropped. The instance is still constructed, with
-      // mClassType and mClassInstance left at whatever was set before the failure.
+      // Any failure below is passed on to the caller, so no half-built instance is returned.
       try
       {
          Assembly loadedAssembly = Assembly.LoadFrom( assemblyFile );
          mClassType = loadedAssembly.GetType( className );
          SetControlType( mClassType );
-         // GetArrayRank throws when className is not an array type; that lands in the catch below.
+         // GetArrayRank throws when className is not an array type; the catch below passes it on.
          int rank = mClassType.GetArrayRank();
          int[] iArray = new int[rank];
 
@@ -548,6 +547,7 @@ public class LpDnpArrayInstance : LpDnpClassInstance
       {
          string exceptionMessage = e.Message;
          string exceptionSource = e.Source;
+         throw;
       }
    } // LpDnpArrayInstance
 

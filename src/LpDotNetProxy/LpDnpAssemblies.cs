@@ -99,6 +99,10 @@ namespace LpDotNetProxy
                                     AppDomain.Unload(domain1);
                                 }
                             }
+                            catch (Exception)
+                            {
+                                // Any other failure skips this file alone, not the rest of the folder.
+                            }
                         }
                     }
                 }

@@ -451,7 +451,8 @@ namespace LpDotNetProxy
 		{
 			System.Reflection.FieldInfo fieldInfo = mClassType.GetField(name);
 			object value = fieldInfo.GetValue(mClassInstance);
-			exchangeType = LpDnpMap.MapTypeToLpType(value.GetType());
+			// A null value comes back as null with EtNull.
+			exchangeType = (value == null) ? LpDnpMap.ExchangeType.EtNull : LpDnpMap.MapTypeToLpType(value.GetType());
 			qualifiedReferenceClassName = "";
 			// For reference types only the qualified class name is returned and the value is
 			// nulled, so the host asks for the object separately through the reference getter.
@@ -578,7 +579,7 @@ namespace LpDotNetProxy
 				propertyInfo = mClassType.GetProperty(name);
 			}
 			object value = propertyInfo.GetValue(mClassInstance, propertyInstance.Indexes);
-			exchangeType = LpDnpMap.MapTypeToLpType(value.GetType());
+			exchangeType = (value == null) ? LpDnpMap.ExchangeType.EtNull : LpDnpMap.MapTypeToLpType(value.GetType());
 			qualifiedReferenceClassName = "";
 			if (exchangeType == LpDnpMap.ExchangeType.EtReference)
 			{

@@ -132,8 +132,8 @@ namespace LpDotNetProxy
         { get { return mParameterValues; } }
 
         /// <summary>
-        /// The host sets this while handling the event. The value is kept for later reads through
-        /// the getters below.
+        /// The host sets this while handling the event. The value is handed back to the code that
+        /// raised the event and kept for later reads through the getters below.
         /// </summary>
         public object ReturnValue
         { get { return mReturnValue; } set { mReturnValue = value; } }
@@ -208,12 +208,13 @@ namespace LpDotNetProxy
         /// Lets the host read a slot without knowing its type in advance. exchangeType says how to
         /// interpret the result. For references the value is null and only the qualified class name
         /// is filled in, so the host must fetch the object itself through
-        /// GetParameterReferenceValue. Enumerations come back as int. Every other type is returned
-        /// unchanged, and the class name is then an empty string.
+        /// GetParameterReferenceValue. Enumerations come back as int. A null slot comes back as
+        /// null with EtNull. Every other type is returned unchanged, and the class name is then an
+        /// empty string.
         /// </summary>
         public object GetParameterVariantValue(short ix, out LpDnpMap.ExchangeType exchangeType, out string qualifiedReferenceClassName)
         {
-            exchangeType = LpDnpMap.MapTypeToLpType(mParameterValues[ix].GetType());
+            exchangeType = (mParameterValues[ix] == null) ? LpDnpMap.ExchangeType.EtNull : LpDnpMap.MapTypeToLpType(mParameterValues[ix].GetType());
             qualifiedReferenceClassName = "";
 
             if (exchangeType == LpDnpMap.ExchangeType.EtReference)
@@ -276,12 +277,12 @@ namespace LpDotNetProxy
         #region Enumeration
 
         /// <summary>
-        /// Same mapping as GetParameterVariantValue, applied to ReturnValue. ReturnValue must be
-        /// non-null, because its run-time type drives the mapping.
+        /// Same mapping as GetParameterVariantValue, applied to ReturnValue; its run-time type
+        /// drives the mapping, and null comes back with EtNull.
         /// </summary>
         public object GetVariantReturnValue(out LpDnpMap.ExchangeType exchangeType, out string qualifiedReferenceClassName)
         {
-            exchangeType = LpDnpMap.MapTypeToLpType(mReturnValue.GetType());
+            exchangeType = (mReturnValue == null) ? LpDnpMap.ExchangeType.EtNull : LpDnpMap.MapTypeToLpType(mReturnValue.GetType());
             qualifiedReferenceClassName = "";
 
             if (exchangeType == LpDnpMap.ExchangeType.EtReference)
@@ -326,13 +327,13 @@ namespace LpDotNetProxy
             mHookToUnmanagedWorld.EventTriggered();
         }
         /// <summary>
-        /// The value handed back to the code that raised the event is default(RT), such as 0 or
-        /// null, whatever the host stored in ReturnValue.
+        /// The value handed back to the code that raised the event is what the host stored in
+        /// ReturnValue, or default(RT), such as 0 or null, while ReturnValue is null.
         /// </summary>
         internal RT EventDelegate0R<RT>()
         {
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #region Trigger Code with IN, one dimensional  Parameter
@@ -350,7 +351,7 @@ namespace LpDotNetProxy
         {
             mParameterValues[0] = parameter1;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #endregion
@@ -373,7 +374,7 @@ namespace LpDotNetProxy
             mParameterValues[0] = parameter1;
             mParameterValues[1] = parameter2;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
 
@@ -396,7 +397,7 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #endregion
@@ -423,7 +424,7 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
 
@@ -449,7 +450,7 @@ namespace LpDotNetProxy
             mParameterValues[3] = parameter4;
             mParameterValues[4] = parameter5;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #endregion
@@ -476,7 +477,7 @@ namespace LpDotNetProxy
             mParameterValues[4] = parameter5;
             mParameterValues[5] = parameter6;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #endregion
@@ -505,7 +506,7 @@ namespace LpDotNetProxy
             mParameterValues[5] = parameter6;
             mParameterValues[6] = parameter7;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #endregion
@@ -536,7 +537,7 @@ namespace LpDotNetProxy
             mParameterValues[6] = parameter7;
             mParameterValues[7] = parameter8;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
 
@@ -570,7 +571,7 @@ namespace LpDotNetProxy
             mParameterValues[7] = parameter8;
             mParameterValues[8] = parameter9;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
 
@@ -610,7 +611,7 @@ namespace LpDotNetProxy
             mParameterValues[8] = parameter9;
             mParameterValues[9] = parameter10;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #endregion
@@ -621,18 +622,21 @@ namespace LpDotNetProxy
 
         /// <summary>
         /// The ref variants exist so that delegates with ref or out parameters can be matched by
-        /// signature. The value a ref argument holds on entry is what lands in the slot.
+        /// signature. The value a ref argument holds on entry is what lands in the slot, and the
+        /// slot's value after EventTriggered is written back to the argument.
         /// </summary>
         internal void EventDelegate1_1<PT1>(ref PT1 parameter1)
         {
             mParameterValues[0] = parameter1;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
         }
         internal RT EventDelegate1R_1<RT, PT1>(ref PT1 parameter1)
         {
             mParameterValues[0] = parameter1;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
 
@@ -648,18 +652,22 @@ namespace LpDotNetProxy
             mParameterValues[0] = parameter1;
             mParameterValues[1] = parameter2;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
         }
         internal void EventDelegate2_01<PT1, PT2>(PT1 parameter1, ref PT2 parameter2)
         {
             mParameterValues[0] = parameter1;
             mParameterValues[1] = parameter2;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter2 = (PT2)mParameterValues[1];
         }
         internal void EventDelegate2_11<PT1, PT2>(ref PT1 parameter1, ref PT2 parameter2)
         {
             mParameterValues[0] = parameter1;
             mParameterValues[1] = parameter2;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
         }
 
         internal RT EventDelegate2R_10<RT, PT1, PT2>(ref PT1 parameter1, PT2 parameter2)
@@ -667,21 +675,25 @@ namespace LpDotNetProxy
             mParameterValues[0] = parameter1;
             mParameterValues[1] = parameter2;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate2R_01<RT, PT1, PT2>(PT1 parameter1, ref PT2 parameter2)
         {
             mParameterValues[0] = parameter1;
             mParameterValues[1] = parameter2;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter2 = (PT2)mParameterValues[1];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate2R_11<RT, PT1, PT2>(ref PT1 parameter1, ref PT2 parameter2)
         {
             mParameterValues[0] = parameter1;
             mParameterValues[1] = parameter2;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #endregion
@@ -699,6 +711,7 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
         }
         internal void EventDelegate3_110<PT1, PT2, PT3>(ref PT1 parameter1, ref PT2 parameter2, PT3 parameter3)
         {
@@ -706,6 +719,8 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
         }
         internal void EventDelegate3_101<PT1, PT2, PT3>(ref PT1 parameter1, PT2 parameter2, ref PT3 parameter3)
         {
@@ -713,6 +728,8 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter3 = (PT3)mParameterValues[2];
         }
         internal void EventDelegate3_010<PT1, PT2, PT3>(PT1 parameter1, ref PT2 parameter2, PT3 parameter3)
         {
@@ -720,6 +737,7 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter2 = (PT2)mParameterValues[1];
         }
         internal void EventDelegate3_011<PT1, PT2, PT3>(PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3)
         {
@@ -727,6 +745,8 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
         }
         internal void EventDelegate3_001<PT1, PT2, PT3>(PT1 parameter1, PT2 parameter2, ref PT3 parameter3)
         {
@@ -734,6 +754,7 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter3 = (PT3)mParameterValues[2];
         }
         internal void EventDelegate3_111<PT1, PT2, PT3>(ref PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3)
         {
@@ -741,6 +762,9 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
         }
 
         internal RT EventDelegate3R_100<RT, PT1, PT2, PT3>(ref PT1 parameter1, PT2 parameter2, PT3 parameter3)
@@ -749,7 +773,8 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate3R_110<RT, PT1, PT2, PT3>(ref PT1 parameter1, ref PT2 parameter2, PT3 parameter3)
         {
@@ -757,7 +782,9 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate3R_101<RT, PT1, PT2, PT3>(ref PT1 parameter1, PT2 parameter2, ref PT3 parameter3)
         {
@@ -765,7 +792,9 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter3 = (PT3)mParameterValues[2];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate3R_010<RT, PT1, PT2, PT3>(PT1 parameter1, ref PT2 parameter2, PT3 parameter3)
         {
@@ -773,7 +802,8 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter2 = (PT2)mParameterValues[1];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate3R_011<RT, PT1, PT2, PT3>(PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3)
         {
@@ -781,7 +811,9 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate3R_001<RT, PT1, PT2, PT3>(PT1 parameter1, PT2 parameter2, ref PT3 parameter3)
         {
@@ -789,7 +821,8 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter3 = (PT3)mParameterValues[2];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate3R_111<RT, PT1, PT2, PT3>(ref PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3)
         {
@@ -797,7 +830,10 @@ namespace LpDotNetProxy
             mParameterValues[1] = parameter2;
             mParameterValues[2] = parameter3;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #endregion
@@ -816,6 +852,7 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
         }
         internal void EventDelegate4_1100<PT1, PT2, PT3, PT4>(ref PT1 parameter1, ref PT2 parameter2, PT3 parameter3, PT4 parameter4)
         {
@@ -824,6 +861,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
         }
         internal void EventDelegate4_1010<PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, ref PT3 parameter3, PT4 parameter4)
         {
@@ -832,6 +871,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter3 = (PT3)mParameterValues[2];
         }
         internal void EventDelegate4_1011<PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
         {
@@ -840,6 +881,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter3 = (PT3)mParameterValues[2];
+            parameter4 = (PT4)mParameterValues[3];
         }
         internal void EventDelegate4_1001<PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, PT3 parameter3, ref PT4 parameter4)
         {
@@ -848,6 +892,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter4 = (PT4)mParameterValues[3];
         }
         internal void EventDelegate4_1110<PT1, PT2, PT3, PT4>(ref PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3, PT4 parameter4)
         {
@@ -856,6 +902,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
         }
         internal void EventDelegate4_1101<PT1, PT2, PT3, PT4>(ref PT1 parameter1, ref PT2 parameter2, PT3 parameter3, ref PT4 parameter4)
         {
@@ -864,6 +913,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            parameter4 = (PT4)mParameterValues[3];
         }
         internal void EventDelegate4_1111<PT1, PT2, PT3, PT4>(ref PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
         {
@@ -872,6 +924,10 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
+            parameter4 = (PT4)mParameterValues[3];
         }
         internal void EventDelegate4_0100<PT1, PT2, PT3, PT4>(PT1 parameter1, ref PT2 parameter2, PT3 parameter3, PT4 parameter4)
         {
@@ -880,6 +936,7 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter2 = (PT2)mParameterValues[1];
         }
         internal void EventDelegate4_0110<PT1, PT2, PT3, PT4>(PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3, PT4 parameter4)
         {
@@ -888,6 +945,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
         }
         internal void EventDelegate4_0101<PT1, PT2, PT3, PT4>(PT1 parameter1, ref PT2 parameter2, PT3 parameter3, ref PT4 parameter4)
         {
@@ -896,6 +955,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter2 = (PT2)mParameterValues[1];
+            parameter4 = (PT4)mParameterValues[3];
         }
         internal void EventDelegate4_0111<PT1, PT2, PT3, PT4>(PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
         {
@@ -904,6 +965,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
+            parameter4 = (PT4)mParameterValues[3];
         }
         internal void EventDelegate4_0010<PT1, PT2, PT3, PT4>(PT1 parameter1, PT2 parameter2, ref PT3 parameter3, PT4 parameter4)
         {
@@ -912,6 +976,7 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter3 = (PT3)mParameterValues[2];
         }
         internal void EventDelegate4_0011<PT1, PT2, PT3, PT4>(PT1 parameter1, PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
         {
@@ -920,6 +985,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter3 = (PT3)mParameterValues[2];
+            parameter4 = (PT4)mParameterValues[3];
         }
         internal void EventDelegate4_0001<PT1, PT2, PT3, PT4>(PT1 parameter1, PT2 parameter2, PT3 parameter3, ref PT4 parameter4)
         {
@@ -928,6 +995,7 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter4 = (PT4)mParameterValues[3];
         }
 
         internal RT EventDelegate4R_1000<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, PT3 parameter3, PT4 parameter4)
@@ -937,7 +1005,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_1100<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, ref PT2 parameter2, PT3 parameter3, PT4 parameter4)
         {
@@ -946,7 +1015,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_1010<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, ref PT3 parameter3, PT4 parameter4)
         {
@@ -955,7 +1026,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter3 = (PT3)mParameterValues[2];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_1011<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
         {
@@ -964,7 +1037,10 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter3 = (PT3)mParameterValues[2];
+            parameter4 = (PT4)mParameterValues[3];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_1001<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, PT2 parameter2, PT3 parameter3, ref PT4 parameter4)
         {
@@ -973,7 +1049,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter4 = (PT4)mParameterValues[3];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_1110<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3, PT4 parameter4)
         {
@@ -982,7 +1060,10 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_1101<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, ref PT2 parameter2, PT3 parameter3, ref PT4 parameter4)
         {
@@ -991,7 +1072,10 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            parameter4 = (PT4)mParameterValues[3];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_1111<RT, PT1, PT2, PT3, PT4>(ref PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
         {
@@ -1000,7 +1084,11 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter1 = (PT1)mParameterValues[0];
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
+            parameter4 = (PT4)mParameterValues[3];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_0100<RT, PT1, PT2, PT3, PT4>(PT1 parameter1, ref PT2 parameter2, PT3 parameter3, PT4 parameter4)
         {
@@ -1009,7 +1097,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter2 = (PT2)mParameterValues[1];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_0110<RT, PT1, PT2, PT3, PT4>(PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3, PT4 parameter4)
         {
@@ -1018,7 +1107,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_0101<RT, PT1, PT2, PT3, PT4>(PT1 parameter1, ref PT2 parameter2, PT3 parameter3, ref PT4 parameter4)
         {
@@ -1027,7 +1118,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter2 = (PT2)mParameterValues[1];
+            parameter4 = (PT4)mParameterValues[3];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_0111<RT, PT1, PT2, PT3, PT4>(PT1 parameter1, ref PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
         {
@@ -1036,7 +1129,10 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter2 = (PT2)mParameterValues[1];
+            parameter3 = (PT3)mParameterValues[2];
+            parameter4 = (PT4)mParameterValues[3];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_0010<RT, PT1, PT2, PT3, PT4>(PT1 parameter1, PT2 parameter2, ref PT3 parameter3, PT4 parameter4)
         {
@@ -1045,7 +1141,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter3 = (PT3)mParameterValues[2];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_0011<RT, PT1, PT2, PT3, PT4>(PT1 parameter1, PT2 parameter2, ref PT3 parameter3, ref PT4 parameter4)
         {
@@ -1054,7 +1151,9 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter3 = (PT3)mParameterValues[2];
+            parameter4 = (PT4)mParameterValues[3];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
         internal RT EventDelegate4R_0001<RT, PT1, PT2, PT3, PT4>(PT1 parameter1, PT2 parameter2, PT3 parameter3, ref PT4 parameter4)
         {
@@ -1063,7 +1162,8 @@ namespace LpDotNetProxy
             mParameterValues[2] = parameter3;
             mParameterValues[3] = parameter4;
             mHookToUnmanagedWorld.EventTriggered();
-            return (default(RT));
+            parameter4 = (PT4)mParameterValues[3];
+            return ((RT)(mReturnValue ?? default(RT)));
         }
 
         #endregion
@@ -1080,6 +1180,7 @@ namespace LpDotNetProxy
             mParameterValues[3] = parameter4;
             mParameterValues[4] = parameter5;
             mHookToUnmanagedWorld.EventTriggered();
+            parameter5 = (PT5)mParameterValues[4];
         }
 
         #endregion // Trigger Delegates

@@ -181,7 +181,7 @@ namespace LpDotNetProxy
             /// <summary>Not used</summary>
             EtSqlnull = 0x1800,
 
-            /// <summary>Not used</summary>
+            /// <summary>A null value read through a variant getter</summary>
             EtNull = 0x1900,
 
             /// <summary>Not used</summary>

@@ -781,7 +781,7 @@ namespace LpDotNetProxy
 
                 CodeConstructor codeCtor = new CodeConstructor();
                 codeCtor.Attributes = MemberAttributes.Public;
-                // These arguments are emitted as raw snippets in the order the
+                // These arguments are emitted in the order the
                 // DaltavoFieldDefinition constructor expects. Reordering them or adding one
                 // changes the meaning of the generated call.
                 codeCtor.BaseConstructorArgs.Add(
@@ -804,22 +804,22 @@ namespace LpDotNetProxy
 
                 codeCtor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression("'" + daltavoField.KeyboardShift + "'"));
 
-                codeCtor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression("\"" + daltavoField.Label + "\""));
+                codeCtor.BaseConstructorArgs.Add(new CodePrimitiveExpression(daltavoField.Label));
 
                 // ColumnHeadings must contain at least three entries.
                 codeCtor.BaseConstructorArgs.Add(
                     new CodeArrayCreateExpression("String[]",
-                                                   new CodeSnippetExpression("\"" + daltavoField.ColumnHeadings[0] + "\""),
-                                                   new CodeSnippetExpression("\"" + daltavoField.ColumnHeadings[1] + "\""),
-                                                   new CodeSnippetExpression("\"" + daltavoField.ColumnHeadings[2] + "\"")
+                                                   new CodePrimitiveExpression(daltavoField.ColumnHeadings[0]),
+                                                   new CodePrimitiveExpression(daltavoField.ColumnHeadings[1]),
+                                                   new CodePrimitiveExpression(daltavoField.ColumnHeadings[2])
                     )
                 );
 
                 // DefaultValue must not be null, because ToString is called on it. Its text is
-                // always emitted as a string literal.
+                // always emitted as a string literal, escaped like the label and headings.
                 codeCtor.BaseConstructorArgs.Add(
-                    new CodeArgumentReferenceExpression(
-                        "\"" + daltavoField.DefaultValue.ToString() + "\"")
+                    new CodePrimitiveExpression(
+                        daltavoField.DefaultValue.ToString())
                     );
 
                 codeCtor.BaseConstructorArgs.Add(new CodePrimitiveExpression(daltavoField.AllowSqlnull));

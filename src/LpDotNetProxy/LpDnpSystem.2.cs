@@ -35,7 +35,7 @@ namespace LpDotNetProxy
 			string assemblyPath = LpDnpRegistry.CreatePath(@"SOFTWARE\Microsoft\.NETFramework\AssemblyFolders",
 														  assemblyRegistry);
 			// The folder lives under HKLM AssemblyFolders; a missing key or empty default value
-			// leaves the assembly unloaded.
+			// leaves the assembly unloaded, and a file that does not load throws.
 			RegistryKey assemblyFolders = hklm.OpenSubKey(assemblyPath);												
 			if (assemblyFolders != null)
 			{
@@ -46,7 +46,7 @@ namespace LpDotNetProxy
 					{
 						mAssembly = Assembly.LoadFrom(Path.Combine(assemblyLocation, assemblyName));
 					}
-					catch (Exception) { }
+					catch (Exception) { throw; }
 				}
 				assemblyFolders.Close();
 			}

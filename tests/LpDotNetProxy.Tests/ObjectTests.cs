@@ -134,6 +134,7 @@ namespace LpDotNetProxy.Tests
             LpDnpArrayInstance array = LpDnpArrayInstance.Create(mDomain, Host.TypesFile, "LpDnpTestTypes.Item[,]", Usage.Instance);
             Assert.Equal(10000, array.InvokeGetProperty("Length", Property("Length", "")));
             Assert.Equal(2, array.InvokeGetProperty("Rank", Property("Rank", "")));
+            Assert.NotNull(Record.Exception(() => LpDnpArrayInstance.Create(mDomain, Host.TypesFile, "LpDnpTestTypes.Item", Usage.Instance)));
         }
 
         [Fact]
@@ -172,6 +173,12 @@ namespace LpDotNetProxy.Tests
             LpDnpClassInstance owned = LpDnpClassInstance.Create(mDomain);
             make.SetReturnValue(owned);
             Assert.Equal("made", owned.InvokeGetVariable("Label"));
+
+            LpDnpMethodInstance boxed = Call(widget, "Box", new object[] { null });
+            Assert.Null(boxed.GetParameterValue(0));
+            Assert.Null(boxed.GetParameterVariantValue(0, out exchangeType, out className));
+            Assert.Null(Variant(boxed, out exchangeType, out className));
+            Assert.Equal(ET.EtNull, exchangeType);
         }
 
         [Fact]
@@ -240,6 +247,9 @@ namespace LpDotNetProxy.Tests
             Assert.Equal(ET.EtEnumeration, exchangeType);
             Assert.Null(widget.InvokeGetVariantVariable("Part", out exchangeType, out className));
             Assert.Equal("LpDnpTestTypes.Item", className);
+            widget.InvokeSetVariable("Anything", null);
+            Assert.Null(widget.InvokeGetVariantVariable("Anything", out exchangeType, out className));
+            Assert.Equal(ET.EtNull, exchangeType);
 
             LpDnpClassInstance level = Create("LpDnpTestTypes.Level");
             level.InvokeSetEnum(4);
@@ -264,6 +274,8 @@ namespace LpDotNetProxy.Tests
 
             ET exchangeType;
             string className;
+            Assert.Null(widget.InvokeGetVariantProperty("Tag", none, out exchangeType, out className));
+            Assert.Equal(ET.EtNull, exchangeType);
             widget.InvokeSetProperty("Tag", none, "tagged");
             Assert.Equal("tagged", widget.InvokeGetVariantProperty("Tag", none, out exchangeType, out className));
             Assert.Equal(ET.EtUtf16String, exchangeType);
@@ -357,11 +369,12 @@ namespace LpDotNetProxy.Tests
                 seen.Add(sent.GetParameterVariantValue(2, out exchangeType, out className));
             };
             Call(widget, "Send", "hello", "label", 7);
-            Assert.Equal(new List<object> { "hello", null, "LpDnpTestTypes.Item", "label", 7 }, seen);
+            Call(widget, "Send", "hello", "label", null);
+            Assert.Equal(new List<object> { "hello", null, "LpDnpTestTypes.Item", "label", 7, "hello", null, "LpDnpTestTypes.Item", "label", null }, seen);
 
             widget.ProcessEventHook(sent, false);
             Call(widget, "Send", "again", "label", 8);
-            Assert.Equal(1, host.Calls);
+            Assert.Equal(2, host.Calls);
             sent.DestroyInstance();
         }
 
@@ -375,10 +388,10 @@ namespace LpDotNetProxy.Tests
             LpDnpEventInstance counted = Hook(widget, "Counted", 1, false, host);
             Hook(widget, "Pinged", 0, false, host);
 
-            host.Read = delegate { seen.Add(asked.GetParameterValue(0)); };
-            Call(widget, "Ask", 9);
-            host.Read = delegate { seen.Add(counted.GetParameterValue(0)); };
-            Call(widget, "Count", 5);
+            host.Read = delegate { seen.Add(asked.GetParameterValue(0)); asked.ReturnValue = 90; };
+            Assert.Equal(90, Call(widget, "Ask", 9).ReturnValue);
+            host.Read = delegate { seen.Add(counted.GetParameterValue(0)); counted.SetParameterValue(0, 50); };
+            Assert.Equal(50, Call(widget, "Count", 5).ReturnValue);
             host.Read = null;
             Call(widget, "Ping");
 
