@@ -143,7 +143,7 @@ namespace LpDotNetProxy
             paths = new List<LpDnpAssemblyLocation>();
             // Only the machine-wide folder list is read; entries under the current user are not
             // included.
-            RegistryKey folders = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\.NETFramework\AssemblyFolders");
+            RegistryKey folders = Registry.LocalMachine.OpenSubKey(LpDnpRegistry.cAssemblyRegistryLocation);
             if (folders != null)
             {
                 foreach (string keyname in folders.GetSubKeyNames())

@@ -32,7 +32,7 @@ namespace LpDotNetProxy
 		public LpDnpRuntimeAssembly(string assemblyRegistry, string assemblyName)
 		{																													
 			RegistryKey hklm = Registry.LocalMachine;																	
-			string assemblyPath = LpDnpRegistry.CreatePath(@"SOFTWARE\Microsoft\.NETFramework\AssemblyFolders",
+			string assemblyPath = LpDnpRegistry.CreatePath(LpDnpRegistry.cAssemblyRegistryLocation,
 														  assemblyRegistry);
 			// The folder lives under HKLM AssemblyFolders; a missing key or empty default value
 			// leaves the assembly unloaded, and a file that does not load throws.

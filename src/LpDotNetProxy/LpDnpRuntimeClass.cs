@@ -14,7 +14,7 @@ namespace LpDotNetProxy
         public LpDnpRuntimeClass(string assemblyRegistry, string assemblyName, string name)
         {																													
 			RegistryKey hklm = Registry.LocalMachine;																	
-			string assemblyPath = LpDnpRegistry.CreatePath(@"SOFTWARE\Microsoft\.NETFramework\AssemblyFolders",
+			string assemblyPath = LpDnpRegistry.CreatePath(LpDnpRegistry.cAssemblyRegistryLocation,
 														  assemblyRegistry);
 			RegistryKey assemblyFolders = hklm.OpenSubKey(assemblyPath);												
 			if (assemblyFolders != null)
