@@ -543,10 +543,8 @@ public class LpDnpArrayInstance : LpDnpClassInstance
             mClassInstance = Array.CreateInstance( mClassType.GetElementType(), iArray );
          } // Usage.Instance
       } 
-      catch ( Exception e )
+      catch ( Exception )
       {
-         string exceptionMessage = e.Message;
-         string exceptionSource = e.Source;
          throw;
       }
    } // LpDnpArrayInstance

@@ -15,7 +15,6 @@ namespace LpDotNetProxy
     /// </summary>
     public class LpDnpAssembly : MarshalByRefObject
     {
-        private static char msHashCharacter;
         private Assembly mAssembly;
         private Dictionary<string, LpDnpAssemblyClass> mClasses;
         private Dictionary<string, LpDnpAssemblyEnumeration> mEnumerations;

@@ -740,7 +740,7 @@ namespace LpDotNetProxy
 								}
 								// In design mode the control sits inside a disabled panel so it
 								// shows but takes no input; the panel is made once and reused.
-								IntPtr hWnd = LpDnpClassInstance.SetParent(
+								LpDnpClassInstance.SetParent(
 									mDesignPanel.Handle, pParenthWnd);
 								mDesignPanel.Controls.Add((System.Windows.Forms.Control)mClassInstance);
 								mDesignPanel.Location = new System.Drawing.Point(0, 0);
@@ -750,7 +750,7 @@ namespace LpDotNetProxy
 							else
 							{
 
-								IntPtr hWnd = LpDnpClassInstance.SetParent(
+								LpDnpClassInstance.SetParent(
 									((System.Windows.Forms.Control)mClassInstance).Handle, pParenthWnd);
 							}
 							((System.Windows.Forms.Control)mClassInstance).Location = new System.Drawing.Point(0, 0);
@@ -933,7 +933,7 @@ namespace LpDotNetProxy
 							//&o was actioned on a button, cannot assume that the designer pressed the button too, but have to make 
 							//assumption that the button knows that it has received focus and the only way to activate this is 
 							//to press the button using a mouse
-							((System.Windows.Forms.Button)(Object)parent).PerformClick();
+							((System.Windows.Forms.Button)parent).PerformClick();
 						}
 					}
 					else
@@ -962,8 +962,7 @@ namespace LpDotNetProxy
 			// The high word holds the flag and the low word the action, asking the window to show
 			// keyboard accelerator underlines.
 			int showStatus = (UISF_HIDEACCEL << 16) + UIS_CLEAR;
-			int param = showStatus; //token to show hidden accelerators			
-			SendMessage(((System.Windows.Forms.Control)(mClassInstance)).Handle, WM_UPDATEUISTATE, param, 0);
+			SendMessage(((System.Windows.Forms.Control)(mClassInstance)).Handle, WM_UPDATEUISTATE, showStatus, 0);
 		}
 		#endregion
     }

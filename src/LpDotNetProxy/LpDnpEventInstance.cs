@@ -233,7 +233,7 @@ namespace LpDotNetProxy
                 // The enumeration is converted through its numeric value. For example, a member
                 // whose underlying value is 4 arrives as 4. An enum whose underlying value does
                 // not fit in an int makes Convert.ChangeType throw OverflowException.
-                return( (int) Convert.ChangeType(mParameterValues[ix], typeof(int)) );
+                return( Convert.ChangeType(mParameterValues[ix], typeof(int)) );
             }
             else
             {
@@ -300,7 +300,7 @@ namespace LpDotNetProxy
             {
                 // Converted to int exactly as for parameters. For example, underlying value 4
                 // becomes 4, and values outside the int range throw OverflowException.
-                return( (int) Convert.ChangeType(mReturnValue, typeof(int)) );
+                return( Convert.ChangeType(mReturnValue, typeof(int)) );
             }
             else
             {

@@ -38,10 +38,10 @@ namespace LpDotNetProxy
 			// pair.
 			object component = mAssemblyContainers[key].Components[className];
 			Type classType = component.GetType();
-			MethodInfo methodInfo = classType.GetMethod(name); {
-				// The return value goes out through returnType; GetMethod by name alone throws
-				// AmbiguousMatchException for overloaded methods.
-				returnType = methodInfo.Invoke(component, parameters); }
+			MethodInfo methodInfo = classType.GetMethod(name);
+			// The return value goes out through returnType; GetMethod by name alone throws
+			// AmbiguousMatchException for overloaded methods.
+			returnType = methodInfo.Invoke(component, parameters);
 		}
 
 		public void DestroyAssembly(string assemblyRegistry, string assemblyName)

@@ -29,7 +29,7 @@ namespace LpDotNetProxy
                 mAppDomains = new Dictionary<string,LpDnpAppDomainTracker>();
 
                 // Force variable to be set.
-                LpDnpUtilityXRunParameters xrunParameters = new LpDnpUtilityXRunParameters(hashCharacter);
+                new LpDnpUtilityXRunParameters(hashCharacter);
             }
 
             AppDomain domain;
@@ -65,7 +65,7 @@ namespace LpDotNetProxy
             mAppDomains[domainName] = tracker;
 
             // Force creation of LpDnpUtilityXRunParameters 
-            LpDnpUtilityXRunParameters xParms = (LpDnpUtilityXRunParameters)domain.CreateInstanceAndUnwrap(Assembly.GetExecutingAssembly().FullName, typeof(LpDnpUtilityXRunParameters).FullName, false, BindingFlags.Default, null, new object[] { hashCharacter }, null, null);
+            domain.CreateInstanceAndUnwrap(Assembly.GetExecutingAssembly().FullName, typeof(LpDnpUtilityXRunParameters).FullName, false, BindingFlags.Default, null, new object[] { hashCharacter }, null, null);
 
             return domain;
         }
