@@ -524,12 +524,12 @@ public class LpDnpArrayInstance : LpDnpClassInstance
          SetControlType( mClassType );
          // GetArrayRank throws when className is not an array type; the catch below passes it on.
          int rank = mClassType.GetArrayRank();
-         int[] iArray = new int[rank];
+         int[] arraySizes = new int[rank];
 
          // We need to create a dimensioned array that is not dimensioned to the maximum size.
 
          for ( int i=0; i < rank; i++ )
-            iArray[i] = 100;
+            arraySizes[i] = 100;
 
          // Structural usage records only the type. mClassInstance stays unset, so no array exists
          // to invoke on.
@@ -540,7 +540,7 @@ public class LpDnpArrayInstance : LpDnpClassInstance
             // cannot currently be created from their class type, therefore, we instantiate
             // an array of the basis type.
 
-            mClassInstance = Array.CreateInstance( mClassType.GetElementType(), iArray );
+            mClassInstance = Array.CreateInstance( mClassType.GetElementType(), arraySizes );
          } // Usage.Instance
       } 
       catch ( Exception )

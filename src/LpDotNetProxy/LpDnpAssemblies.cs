@@ -156,10 +156,10 @@ namespace LpDotNetProxy
                         string path = (string)subKey.GetValue("");
                         if (!string.IsNullOrEmpty(path))
                         {
-                            LpDnpAssemblyLocation pathr;
-                            pathr.key = keyname;
-                            pathr.path = path;
-                            paths.Add(pathr);
+                            LpDnpAssemblyLocation location;
+                            location.key = keyname;
+                            location.path = path;
+                            paths.Add(location);
                         }
                         subKey.Close();
                     }

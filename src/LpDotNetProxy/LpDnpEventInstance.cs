@@ -219,10 +219,10 @@ namespace LpDotNetProxy
 
             if (exchangeType == LpDnpMap.ExchangeType.EtReference)
             {
-                Type tp = mParameterValues[ix].GetType();
+                Type type = mParameterValues[ix].GetType();
                 // The name is the namespace, a dot, then the generated class name. For a type in
                 // the global namespace, Namespace is null, so the result starts with a bare dot.
-                qualifiedReferenceClassName = tp.Namespace + "." + LpDnpAssembly.GenerateRdmlClassName(tp);
+                qualifiedReferenceClassName = type.Namespace + "." + LpDnpAssembly.GenerateRdmlClassName(type);
                 return (null);
             }
             else if (exchangeType == LpDnpMap.ExchangeType.EtEnumeration 
@@ -287,10 +287,10 @@ namespace LpDotNetProxy
 
             if (exchangeType == LpDnpMap.ExchangeType.EtReference)
             {
-                Type tp = mReturnValue.GetType();
+                Type type = mReturnValue.GetType();
                 // Builds the name the same way as for parameters, so the host resolves both to the
                 // same class.
-                qualifiedReferenceClassName = tp.Namespace + "." + LpDnpAssembly.GenerateRdmlClassName( tp );
+                qualifiedReferenceClassName = type.Namespace + "." + LpDnpAssembly.GenerateRdmlClassName( type );
                 return (null);
             }
             else if (exchangeType == LpDnpMap.ExchangeType.EtEnumeration 

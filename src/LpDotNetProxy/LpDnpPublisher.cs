@@ -763,21 +763,21 @@ namespace LpDotNetProxy
 
         public CodeTypeDeclaration GetFieldTypeClass(LpDnpDaltavoField daltavoField, Type type)
         {
-            CodeTypeDeclaration typeDclaration;
+            CodeTypeDeclaration typeDeclaration;
 
             // Field definition classes share mClassList with business classes, so a field name
             // that equals a class name reuses that class instead of creating a definition.
             if (mClassList.ContainsKey(daltavoField.Name))
             {
-                typeDclaration = mClassList[daltavoField.Name];
+                typeDeclaration = mClassList[daltavoField.Name];
             }
             else
             {
-                typeDclaration = new CodeTypeDeclaration(daltavoField.Name);
-                typeDclaration.TypeAttributes = TypeAttributes.Public;
-                typeDclaration.BaseTypes.Add("DaltavoFieldDefinition");
-                typeDclaration.IsClass = true;
-                mNamespace.Types.Add(typeDclaration);
+                typeDeclaration = new CodeTypeDeclaration(daltavoField.Name);
+                typeDeclaration.TypeAttributes = TypeAttributes.Public;
+                typeDeclaration.BaseTypes.Add("DaltavoFieldDefinition");
+                typeDeclaration.IsClass = true;
+                mNamespace.Types.Add(typeDeclaration);
 
                 CodeConstructor codeCtor = new CodeConstructor();
                 codeCtor.Attributes = MemberAttributes.Public;
@@ -831,12 +831,12 @@ namespace LpDotNetProxy
                 codeCtor.BaseConstructorArgs.Add(new CodePrimitiveExpression(daltavoField.ValidateName));
                 codeCtor.BaseConstructorArgs.Add(new CodePrimitiveExpression(daltavoField.AllowBlanks));
 
-                typeDclaration.Members.Add(codeCtor);
+                typeDeclaration.Members.Add(codeCtor);
 
-                mClassList.Add(daltavoField.Name, typeDclaration);
+                mClassList.Add(daltavoField.Name, typeDeclaration);
             }
 
-            return typeDclaration;
+            return typeDeclaration;
         }
 
         public void FinalizeSource()

@@ -114,10 +114,10 @@ namespace LpDotNetProxy
             {
                 Assembly applicationClassesAssembly = Assembly.LoadFrom(toAssembly);
                 Assembly fromClassesAssembly = Assembly.LoadFrom(fromAssembly);
-                Type t1 = applicationClassesAssembly.GetType(toName);
-                Type t2 = fromClassesAssembly.GetType(fromName);
+                Type toType = applicationClassesAssembly.GetType(toName);
+                Type fromType = fromClassesAssembly.GetType(fromName);
 
-                assignable = t1.IsAssignableFrom(t2);
+                assignable = toType.IsAssignableFrom(fromType);
             }
             catch
             {
@@ -144,19 +144,19 @@ namespace LpDotNetProxy
             {
                 Assembly applicationClassesAssembly = Assembly.LoadFrom(lpParameterizedAssembly);
                 Assembly fromClassesAssembly = Assembly.LoadFrom(fromAssembly);
-                Type t1 = applicationClassesAssembly.GetType(lpParameterizedName);
-                Type t2 = fromClassesAssembly.GetType(fromName);
+                Type parameterizedType = applicationClassesAssembly.GetType(lpParameterizedName);
+                Type fromType = fromClassesAssembly.GetType(fromName);
 
                 // Compares only the simple name of the generic definition, so "List`1" in
                 // different namespaces still matches.
-                if (t1.Name == t2.Name &&
-                    parameterTypes.Length == t2.GetGenericArguments().Length)
+                if (parameterizedType.Name == fromType.Name &&
+                    parameterTypes.Length == fromType.GetGenericArguments().Length)
                 {
                     UInt16 counter = 0;
 
                     // Generic arguments must equal the given types exactly and in order; with zero
                     // arguments the result stays false.
-                    foreach (Type type in t2.GetGenericArguments())
+                    foreach (Type type in fromType.GetGenericArguments())
                     {
                         // Set to true and if we encounter a problem we set it to false.
                         assignable = true;
@@ -197,11 +197,11 @@ namespace LpDotNetProxy
             {
                 Assembly applicationClassesAssembly = Assembly.LoadFrom(toAssembly);
                 Assembly fromClassesAssembly = Assembly.LoadFrom(fromAssembly);
-                Type t1 = applicationClassesAssembly.GetType(toName);
-                Type t2 = fromClassesAssembly.GetType(fromName);
+                Type toType = applicationClassesAssembly.GetType(toName);
+                Type fromType = fromClassesAssembly.GetType(fromName);
 
                 // Only the simple type names are compared; namespaces and base types play no part.
-                if (t1.Name == t2.Name)
+                if (toType.Name == fromType.Name)
                 {
                     similar = true;
                 }

@@ -359,23 +359,23 @@ namespace VisualDaltavo
         /// </summary>
         public void ValidatePackedSignedField(string valueAsString, bool hasDecimal)
         {
-            Int16 wholePart;
+            Int16 valueLength;
             Int16 decimalPart;
             Int16 decimalPtPosition;
 
             if (hasDecimal)
             {
-                wholePart = (Int16)valueAsString.Length;
+                valueLength = (Int16)valueAsString.Length;
                 decimalPtPosition = (Int16)valueAsString.IndexOf('.');
 
                 if (decimalPtPosition == -1)
                 {
-                    decimalPtPosition = wholePart;
+                    decimalPtPosition = valueLength;
                     decimalPart = 0;
                 }
                 else
                 {
-                    decimalPart = (Int16)(wholePart - decimalPtPosition - 1);
+                    decimalPart = (Int16)(valueLength - decimalPtPosition - 1);
                 }
 
                 // Only digits before the '.' count as whole digits, so a minus sign uses no place.
