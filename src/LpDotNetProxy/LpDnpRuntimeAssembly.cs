@@ -42,11 +42,7 @@ namespace LpDotNetProxy
 				string assemblyLocation = (string)assemblyFolders.GetValue("", null);									
 				if (!string.IsNullOrEmpty(assemblyLocation))															
 				{
-					try
-					{
-						mAssembly = Assembly.LoadFrom(Path.Combine(assemblyLocation, assemblyName));
-					}
-					catch (Exception) { throw; }
+					mAssembly = Assembly.LoadFrom(Path.Combine(assemblyLocation, assemblyName));
 				}
 				assemblyFolders.Close();
 			}
